@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Autodesk.AutoCAD.ApplicationServices;
 using BelviLix.Plugins.Application.Shunt;
-using BelviLix.Plugins.ValneRa;
+using BelviLix.Plugins.MagiCOM;
 
 namespace BelviLix.Plugins.AutoCAD.Shunt
 {
@@ -204,7 +204,7 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
     /// <returns>List of BelviLix Systems</returns>
     private List<BelviLixProjectSystem> GetBelviLixSystemsWithName(string systemName)
     {
-      return ValneRaUtils.GetValneRaUtilsInstance().GetSystems(systemName);
+      return MagiComUtils.GetMagiComUtilsInstance().GetSystems(systemName);
     }
 
     /// <summary>
@@ -214,7 +214,7 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
     private bool BelviLixLoaded()
     {
       // The required version is passed as the raw integer, not the formatted string.
-      return ValneRaUtils.GetValneRaUtilsInstance().IsBelviLixLoaded(new BelviLixVersion().Version);
+      return MagiComUtils.GetMagiComUtilsInstance().IsBelviLixLoaded(new BelviLixVersion().Version);
     }
 
     /// <summary>

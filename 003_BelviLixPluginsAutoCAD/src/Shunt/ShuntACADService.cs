@@ -7,6 +7,8 @@ using BelviLix.Plugins.AutoCAD.Utils;
 using BelviLix.Plugins.Models.Shunt;
 using BelviLix.Plugins.MagiCOM;
 using BelviLix.Plugins.QPD;
+using BelviLix.Plugins.Utilities.XMLSerialization;
+using BelviLix.Plugins.Application.Shunt;
 
 namespace BelviLix.Plugins.AutoCAD.Shunt
 {
@@ -573,6 +575,36 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
             catch (Exception)
             {
                 MessageBox.Show("Cannot update shunt unit model.", "Shunt update operation", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Puts the unit back in its place with its direction reversed, re-created the way
+        /// ReplaceShuntUnit does it, and keeps its stored XML.
+        /// </summary>
+        public override bool MirrorShunt(Models.Shunt.Shunt shunt_)
+        {
+            try
+            {
+                Point3D location = magiComUtils.GetPartAttribute<Point3D>(shunt_.Handle, "/part/position/wcs");
+                Vector3D direction = magiComUtils.GetPartAttribute<Vector3D>(shunt_.Handle, "/part/direction/wcs");
+                Vector3D normal = magiComUtils.GetPartAttribute<Vector3D>(shunt_.Handle, "/part/normal/wcs");
+                string shuntData = XDataUtils.GetXrecord(shunt_.Handle, XRecAppName, XRecAppKey);
+                magiComUtils.ErasePart(shunt_.Handle);
+
+                string insertedShuntAcadHandle = CreateShunt(shunt_, magiComUtils.GetVersion(), location, -direction, normal);
+                if (AcadHandlesList.IsRealAcadHandle(insertedShuntAcadHandle))
+                {
+                    shunt_.Handle = insertedShuntAcadHandle;
+                    XDataUtils.SetXrecord(insertedShuntAcadHandle, XRecAppName, XRecAppKey, shuntData);
+                    return true;
+                }
+                throw new Exception();
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("Cannot mirror shunt unit.", "Shunt mirror operation", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             return false;
         }

@@ -1,0 +1,9 @@
+namespace BelviLix.Plugins.AutoCAD.Utils
+{
+    public enum SelectObjectsRetVal
+    {
+        SUCCESS,
+        CANCELED,
+        FAILED
+    }
+}

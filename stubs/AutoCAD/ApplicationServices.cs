@@ -1,0 +1,64 @@
+// Stand-in for AutoCAD's application and documents (Autodesk.AutoCAD.ApplicationServices and
+// its Core namespace): one active document with its drawing database and command line.
+using System;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public class Document
+    {
+        internal Document()
+        {
+            Database = new Database();
+            Editor = new Editor(Database);
+        }
+
+        public Database Database { get; }
+
+        public Editor Editor { get; }
+
+        /// <summary>
+        /// Runs the command line in the text, as if typed.
+        /// </summary>
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
+        {
+            CommandHost.Run(command.Trim());
+        }
+    }
+
+    public class DocumentCollection
+    {
+        private Document active;
+
+        public Document MdiActiveDocument
+        {
+            get => active ?? (active = new Document());
+            set => active = value;
+        }
+
+        /// <summary>
+        /// A new, empty drawing.
+        /// </summary>
+        public Document Add(string templateFileName)
+        {
+            return new Document();
+        }
+    }
+
+    public static class Application
+    {
+        public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
+    }
+}
+
+namespace Autodesk.AutoCAD.ApplicationServices.Core
+{
+    public static class Application
+    {
+        public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
+
+        public static Version Version { get; } = new Version(24, 1);
+    }
+}
