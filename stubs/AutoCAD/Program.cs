@@ -41,7 +41,8 @@ namespace Autodesk.AutoCAD
             }
             catch (Exception e)
             {
-                Console.WriteLine("Error: " + e.GetType().FullName + ": " + e.Message);
+                Exception cause = e.GetBaseException();
+                Console.WriteLine("Error: " + cause.GetType().FullName + ": " + cause.Message);
             }
         }
     }
