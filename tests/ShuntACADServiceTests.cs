@@ -10,22 +10,10 @@ using Xunit;
 
 namespace BelviLix.Plugins.Tests
 {
-    /// <summary>
-    /// The shunt service on a new drawing with a BelviLix project of two heating systems.
-    /// </summary>
-    public class ShuntACADServiceTests
+    public class ShuntACADServiceTests : DrawingTests
     {
         private const string PluginName = "Test plugin";
         private readonly ShuntACADService service = new ShuntACADService(PluginName);
-        private readonly BelviLixInterface host = new BelviLixInterface();
-
-        public ShuntACADServiceTests()
-        {
-            Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Add(null);
-            Project.Current = new Project { Version = 20174100 };
-            Project.Current.Heating.Add(new ProjectSystem { Id = "H1", Name = "Radiators", Type = 2, Temp1 = 70, Temp2 = 40 });
-            Project.Current.Heating.Add(new ProjectSystem { Id = "H2", Name = "Floor heating", Type = 2, Temp1 = 35, Temp2 = 28 });
-        }
 
         private string DrawShunt(Dictionary<string, string> attributes)
         {

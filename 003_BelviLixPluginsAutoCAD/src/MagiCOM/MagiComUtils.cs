@@ -59,6 +59,18 @@ namespace BelviLix.Plugins.MagiCOM
             }).ToList();
         }
 
+        public List<BelviLixProjectSystem> GetVentilationSystems()
+        {
+            return GetSystems("ventilation");
+        }
+
+        public List<BelviLixProjectSystem> GetCoolingAndHeatingSystems()
+        {
+            List<BelviLixProjectSystem> systems = GetSystems("cooling");
+            systems.AddRange(GetSystems("heating"));
+            return systems;
+        }
+
         public T GetPartAttribute<T>(string handle, string path)
         {
             return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(belviLix.GetAttribute(handle, path));
@@ -91,6 +103,15 @@ namespace BelviLix.Plugins.MagiCOM
                 erased &= belviLix.ErasePart(handle);
             }
             return erased;
+        }
+
+        /// <summary>
+        /// The parts of a category ("MAGIPathwayDevice", "MAGIPathwayComponent") inside the polygon,
+        /// as handle text.
+        /// </summary>
+        public string SelectPart(List<Point3D> polygon, string category, string mode)
+        {
+            return belviLix.SelectParts(polygon.ConvertAll(ToPoint3d), category, mode);
         }
 
         /// <summary>
@@ -133,6 +154,38 @@ namespace BelviLix.Plugins.MagiCOM
             attributes["/part/shunt/controlvalve/kv/dpmin"] = controlValveKvsMax;
             attributes["/part/shunt/controlvalve/kv/dpmax"] = controlValveKvsMin;
             return CreateShunt(productId, primarySystemId, secondarySystemId, attributes, position, direction, normal);
+        }
+
+        /// <summary>
+        /// A climate beam with a connection on each of its ventilation, cooling and heating
+        /// systems; "-1" stands for no system.
+        /// </summary>
+        public string CreateClimateBeam(string className, string userCode, string familyId, string variantId, string systemId, Point3D position, Vector3D direction, Vector3D normal,
+            double airFlow, string coolingSystemId, double coolingPower, string heatingSystemId, double heatingPower)
+        {
+            Dictionary<string, string> attributes = AirDeviceAttributes(userCode, variantId, systemId, airFlow, coolingPower, heatingPower);
+            string[] systemIds = new[] { systemId, coolingSystemId, heatingSystemId }.Where(id => id != "-1").ToArray();
+            return belviLix.CreatePart(MagiDefines.GetTypeDefineByQPDClassName(className), className, familyId, attributes, systemIds, ToPoint3d(position), ToVector3d(direction), ToVector3d(normal));
+        }
+
+        public string CreateAirTerminalDevice(string className, string userCode, string familyId, string variantId, string typeDefine, string systemId, Point3D position, Vector3D direction, Vector3D normal,
+            double airFlow, double coolingPower, double heatingPower)
+        {
+            Dictionary<string, string> attributes = AirDeviceAttributes(userCode, variantId, systemId, airFlow, coolingPower, heatingPower);
+            return belviLix.CreatePart(typeDefine, className, familyId, attributes, new string[0], ToPoint3d(position), ToVector3d(direction), ToVector3d(normal));
+        }
+
+        private static Dictionary<string, string> AirDeviceAttributes(string userCode, string variantId, string systemId, double airFlow, double coolingPower, double heatingPower)
+        {
+            return new Dictionary<string, string>
+            {
+                { "/part/usercode", userCode },
+                { "/part/variant/id", variantId },
+                { "/part/system/id", systemId },
+                { "/part/qv_sizingflow/ls", airFlow.ToString(CultureInfo.InvariantCulture) },
+                { "/internal/part/cooling/p/w", coolingPower.ToString(CultureInfo.InvariantCulture) },
+                { "/internal/part/heating/p/w", heatingPower.ToString(CultureInfo.InvariantCulture) }
+            };
         }
 
         private static Dictionary<string, string> ShuntAttributes(string userCode, string epmProductId, string primarySystemId, string ppDialogAttributes,

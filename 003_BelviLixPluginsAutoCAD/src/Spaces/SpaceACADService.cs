@@ -1,5 +1,4 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
@@ -13,6 +12,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using BelviLix.Plugins.QPD;
+using BelviLix.Plugins.Utilities.XMLSerialization;
 using BelviLix.Plugins.Application.Ventilation;
 using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.AutoCAD.Ventilation;

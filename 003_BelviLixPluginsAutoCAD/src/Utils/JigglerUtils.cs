@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -43,6 +44,45 @@ namespace BelviLix.Plugins.AutoCAD.Utils
                 tr.Commit();
             }
             return JigglingResult.SUCCESS;
+        }
+
+        /// <summary>
+        /// Asks for two opposite corners of a rectangle and gives its four corners in world
+        /// coordinates, or null when the user cancels. The rectangle is drawn as a closed
+        /// polyline when drawRectangle is set.
+        /// </summary>
+        public static List<Point3D> StartRectangularJig(string firstCornerPrompt, string secondCornerPrompt, bool drawRectangle, ref Polyline rectangle)
+        {
+            Autodesk.AutoCAD.ApplicationServices.Document document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            PromptPointResult first = document.Editor.GetPoint(new PromptPointOptions("\n" + firstCornerPrompt));
+            if (first.Status != PromptStatus.OK)
+            {
+                return null;
+            }
+            PromptPointResult second = document.Editor.GetPoint(new PromptPointOptions("\n" + secondCornerPrompt) { BasePoint = first.Value, UseBasePoint = true });
+            if (second.Status != PromptStatus.OK)
+            {
+                return null;
+            }
+            Point3d a = first.Value;
+            Point3d c = second.Value;
+            List<Point3D> corners = new List<Point3D> { new Point3D(a.X, a.Y, a.Z), new Point3D(c.X, a.Y, a.Z), new Point3D(c.X, c.Y, a.Z), new Point3D(a.X, c.Y, a.Z) };
+
+            rectangle = new Polyline { Closed = true, Elevation = a.Z };
+            for (int i = 0; i < corners.Count; i++)
+            {
+                rectangle.AddVertexAt(i, new Point2d(corners[i].X, corners[i].Y), 0, 0, 0);
+            }
+            if (drawRectangle)
+            {
+                using (Transaction tr = document.Database.TransactionManager.StartTransaction())
+                {
+                    ((BlockTableRecord)tr.GetObject(document.Database.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(rectangle);
+                    tr.AddNewlyCreatedDBObject(rectangle, true);
+                    tr.Commit();
+                }
+            }
+            return corners;
         }
     }
 }

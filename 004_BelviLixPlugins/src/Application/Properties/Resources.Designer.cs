@@ -9,8 +9,6 @@ namespace BelviLix.Plugins.Application.Properties {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
         internal Resources() {
         }
         
@@ -32,7 +30,7 @@ namespace BelviLix.Plugins.Application.Properties {
         /// </summary>
         public static System.Drawing.Bitmap help_16 {
             get {
-                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("help_16", resourceCulture)));
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("help_16", null)));
             }
         }
         
@@ -41,7 +39,7 @@ namespace BelviLix.Plugins.Application.Properties {
         /// </summary>
         public static System.Drawing.Bitmap help_32 {
             get {
-                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("help_32", resourceCulture)));
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("help_32", null)));
             }
         }
     }

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Windows.Media.Media3D;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+
+namespace BelviLix.Plugins.AutoCAD.DB
+{
+    /// <summary>
+    /// Lets the user draw a polygon point by point.
+    /// </summary>
+    public class PolygonDraw
+    {
+        /// <summary>
+        /// The lines drawn between neighbouring points, the closing line last.
+        /// </summary>
+        public List<Entity> LineEntities { get; } = new List<Entity>();
+
+        /// <summary>
+        /// Asks for points until the user ends, drawing a line from each point to the next and,
+        /// for three points or more, from the last back to the first. Gives the points in world
+        /// coordinates.
+        /// </summary>
+        public List<Point3D> StartPolygonDraw(string prompt)
+        {
+            Document document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            List<Point3d> points = new List<Point3d>();
+            while (true)
+            {
+                PromptPointOptions options = new PromptPointOptions("\n" + prompt) { AllowNone = true };
+                if (points.Count > 0)
+                {
+                    options.BasePoint = points[points.Count - 1];
+                    options.UseBasePoint = true;
+                }
+                PromptPointResult result = document.Editor.GetPoint(options);
+                if (result.Status != PromptStatus.OK)
+                {
+                    break;
+                }
+                if (points.Count > 0)
+                {
+                    DrawLine(document.Database, points[points.Count - 1], result.Value);
+                }
+                points.Add(result.Value);
+            }
+            if (points.Count > 2)
+            {
+                DrawLine(document.Database, points[points.Count - 1], points[0]);
+            }
+            return points.ConvertAll(p => new Point3D(p.X, p.Y, p.Z));
+        }
+
+        private void DrawLine(Database database, Point3d start, Point3d end)
+        {
+            using (Transaction tr = database.TransactionManager.StartTransaction())
+            {
+                Line line = new Line(start, end);
+                ((BlockTableRecord)tr.GetObject(database.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(line);
+                tr.AddNewlyCreatedDBObject(line, true);
+                tr.Commit();
+                LineEntities.Add(line);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelviLix.Plugins.Models.Spaces
+{
+    public enum RoomSelectionType
+    {
+        RoomSelection,
+        AreaSelection,
+        PolygonSelection
+    }
+}
