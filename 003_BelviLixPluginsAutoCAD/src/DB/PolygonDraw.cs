@@ -4,6 +4,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
+using BelviLix.Plugins.AutoCAD.Utils;
 
 namespace BelviLix.Plugins.AutoCAD.DB
 {
@@ -24,7 +25,7 @@ namespace BelviLix.Plugins.AutoCAD.DB
         /// </summary>
         public List<Point3D> StartPolygonDraw(string prompt)
         {
-            Document document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            Document document = ACADUtils.ActiveDocument;
             List<Point3d> points = new List<Point3d>();
             while (true)
             {

@@ -15,7 +15,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
     /// </summary>
     public static class ACADUtils
     {
-        private static Document ActiveDocument => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+        internal static Document ActiveDocument => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 
         /// <summary>
         /// A point given in the current UCS, in world coordinates.

@@ -24,7 +24,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         /// </summary>
         public static JigglingResult Jigg(AcadHandlesList handles, Point3D basePoint)
         {
-            Autodesk.AutoCAD.ApplicationServices.Document document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            Autodesk.AutoCAD.ApplicationServices.Document document = ACADUtils.ActiveDocument;
             PromptPointResult result = document.Editor.GetPoint(new PromptPointOptions("\nSpecify the insertion point")
             {
                 BasePoint = new Point3d(basePoint.X, basePoint.Y, basePoint.Z),
@@ -53,7 +53,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         /// </summary>
         public static List<Point3D> StartRectangularJig(string firstCornerPrompt, string secondCornerPrompt, bool drawRectangle, ref Polyline rectangle)
         {
-            Autodesk.AutoCAD.ApplicationServices.Document document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            Autodesk.AutoCAD.ApplicationServices.Document document = ACADUtils.ActiveDocument;
             PromptPointResult first = document.Editor.GetPoint(new PromptPointOptions("\n" + firstCornerPrompt));
             if (first.Status != PromptStatus.OK)
             {

@@ -14,7 +14,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
 
         public static void SetXrecord(string handle, string appName, string key, string data)
         {
-            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            Database db = ACADUtils.ActiveDocument.Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 DBObject obj = tr.GetObject(ACADUtils.GetObjectId(handle), OpenMode.ForWrite);
@@ -33,7 +33,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         /// </summary>
         public static string GetXrecord(string handle, string appName, string key)
         {
-            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            Database db = ACADUtils.ActiveDocument.Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 DBObject obj = tr.GetObject(ACADUtils.GetObjectId(handle), OpenMode.ForRead);

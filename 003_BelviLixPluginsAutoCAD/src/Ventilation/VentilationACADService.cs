@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using BelviLix.Plugins.Application.Ventilation;
+using BelviLix.Plugins.AutoCAD.Utils;
 using BelviLix.Plugins.MagiCOM;
 using BelviLix.Plugins.Models.Ventilation;
 
@@ -68,7 +69,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
         /// </summary>
         public string GetHandleOfInsertedProduct(ObjectId lastObjectId, AirDevice airDevice, string userCode)
         {
-            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            Database db = ACADUtils.ActiveDocument.Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 BlockTableRecord space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead);

@@ -63,10 +63,7 @@ namespace BelviLix.Plugins.Application.Shunt
         public virtual void CommandInsert(Version pluginVersion)
         {
             log.Info("Insert shunt unit");
-            List<BelviLixProjectSystem> systems1 = null;
-            List<BelviLixProjectSystem> systems2 = null;
-            GetHeatingAndCoolingSystems(ref systems1, ref systems2);
-            if (systems1 == null || systems1.Count == 0)
+            if (!TryGetSystems(out List<BelviLixProjectSystem> systems1, out List<BelviLixProjectSystem> systems2))
             {
                 return;
             }
@@ -110,10 +107,7 @@ namespace BelviLix.Plugins.Application.Shunt
             {
                 return;
             }
-            List<BelviLixProjectSystem> systems1 = null;
-            List<BelviLixProjectSystem> systems2 = null;
-            GetHeatingAndCoolingSystems(ref systems1, ref systems2);
-            if (systems1 == null || systems1.Count == 0)
+            if (!TryGetSystems(out List<BelviLixProjectSystem> systems1, out List<BelviLixProjectSystem> systems2))
             {
                 return;
             }
@@ -143,10 +137,7 @@ namespace BelviLix.Plugins.Application.Shunt
             {
                 return;
             }
-            List<BelviLixProjectSystem> systems1 = null;
-            List<BelviLixProjectSystem> systems2 = null;
-            GetHeatingAndCoolingSystems(ref systems1, ref systems2);
-            if (systems1 == null || systems1.Count == 0)
+            if (!TryGetSystems(out List<BelviLixProjectSystem> systems1, out List<BelviLixProjectSystem> systems2))
             {
                 return;
             }
@@ -194,6 +185,17 @@ namespace BelviLix.Plugins.Application.Shunt
                 + " Pa\r\nTemperatures: " + shunt.SecCircuit.TempSupply + " / " + shunt.SecCircuit.TempReturn + " °C"
                 + "\r\n\r\nControl valve kv: " + shunt.CValve.KV + "\r\nBalancing valve kv: " + shunt.BValve.KV;
             MessageBox.Show(text, CustomerData.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+
+        /// <summary>
+        /// The systems to choose from; false when there are none.
+        /// </summary>
+        private bool TryGetSystems(out List<BelviLixProjectSystem> systems1, out List<BelviLixProjectSystem> systems2)
+        {
+            systems1 = null;
+            systems2 = null;
+            GetHeatingAndCoolingSystems(ref systems1, ref systems2);
+            return systems1 != null && systems1.Count > 0;
         }
 
         /// <summary>
