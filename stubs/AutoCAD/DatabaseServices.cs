@@ -14,8 +14,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum OpenMode
     {
         ForRead,
-        ForWrite,
-        ForNotify
+        ForWrite
     }
 
     public enum DxfCode
@@ -25,10 +24,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum Intersect
     {
-        OnBothOperands,
-        ExtendThis,
-        ExtendArgument,
-        ExtendBoth
+        OnBothOperands
     }
 
     public struct Handle

@@ -57,11 +57,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
             return new Point3d(point.X + vector.X, point.Y + vector.Y, point.Z + vector.Z);
         }
-
-        public override string ToString()
-        {
-            return FormattableString.Invariant($"({X},{Y},{Z})");
-        }
     }
 
     public struct Vector3d

@@ -78,8 +78,6 @@ namespace Autodesk.Windows
 
         public string Text { get; set; }
 
-        public string Id { get; set; }
-
         public string Description { get; set; }
 
         public string KeyTip { get; set; }
