@@ -57,7 +57,7 @@ namespace BelviLix.Plugins.Tests
         {
             AirDevice device = (AirDevice)System.Activator.CreateInstance(deviceType);
             device.ID = "F3";
-            string xml = (string)typeof(XmlSerializeUtils).GetMethod("SerializeObject").MakeGenericMethod(deviceType).Invoke(null, new object[] { device });
+            string xml = XmlSerializeUtils.SerializeObject(device);
 
             AirDevice product = Utils.DeserializeToProduct(xml);
 
@@ -68,12 +68,12 @@ namespace BelviLix.Plugins.Tests
         [Fact]
         public void HostAddsTheAirDeviceFromTheTemporaryDatabase()
         {
-            AirDevice device = new AirDevice { ID = "F5", Class = "dExtractType", Variants = { new AirDeviceVariant { ID = "V51" }, new AirDeviceVariant { ID = "V52" } } };
+            AirDevice device = new ClimateBeam { ID = "F5", Class = "CoolingBeamType", Variants = { new AirDeviceVariant { ID = "V51" }, new AirDeviceVariant { ID = "V52" } } };
             QPDManager.CreateTempDatabase(ref device);
             MagiComUtils magiCom = MagiComUtils.GetMagiComUtilsInstance();
 
-            Assert.Equal(1, magiCom.AddDeviceToBelviLixProject(device.QpdTempFileName, "dExtractType", "EX-1", "F5", "V59"));
-            Assert.Equal(0, magiCom.AddDeviceToBelviLixProject(device.QpdTempFileName, "dExtractType", "EX-1", "F5", "V52"));
+            Assert.Equal(1, magiCom.AddDeviceToBelviLixProject(device.QpdTempFileName, "CoolingBeamType", "CB-1", "F5", "V59"));
+            Assert.Equal(0, magiCom.AddDeviceToBelviLixProject(device.QpdTempFileName, "CoolingBeamType", "CB-1", "F5", "V52"));
             QPDManager.DeleteTempDatabase(device.QpdTempFileName);
 
             Product product = Assert.Single(Project.Current.Products);

@@ -1,6 +1,7 @@
 // Stand-in for the BelviLix host's damper commands (see Project.cs): FLOWDAMPERX and FIREDAMPERX
 // ask for the product ID, the user code and the insertion point, and insert a damper of that
-// product, which must have been added to the project, with its first variant.
+// product, which must have been added to the project, with the variant it was last added for
+// (else its first variant) and an empty system ID, as the stand-in has no ducts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +44,8 @@ namespace BelviLix.Interop
             Dictionary<string, string> attributes = new Dictionary<string, string>
             {
                 { "/part/usercode", userCode.StringResult },
-                { "/part/variant/id", product.Variants.FirstOrDefault() ?? product.Id }
+                { "/part/variant/id", product.RequestedVariant ?? product.Variants.FirstOrDefault() ?? product.Id },
+                { "/part/system/id", string.Empty }
             };
             new BelviLixInterface().CreatePart(typeDefine, product.ClassName, product.Id, attributes, new string[0], point.Value, new Vector3d(1, 0, 0), new Vector3d(0, 0, 1));
         }

@@ -1,5 +1,6 @@
 // Stand-in for a BelviLix part (see Project.cs): a drawing entity with a type define, a class,
-// attributes by path and the parts of its package.
+// attributes by path and the parts of its package. A value that BelviLix computes from a set
+// value is, as the stand-in balances nothing, the set value where that is written.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +11,11 @@ namespace BelviLix.Interop
 {
     public class Part : Entity
     {
+        private static readonly Dictionary<string, string> SetValueOfComputed = new Dictionary<string, string>
+        {
+            { "/part/qv_sizingflow/ls", "/part/qv_set/ls" }
+        };
+
         public Part(string typeDefine, string className, Point3d position, Vector3d direction, Vector3d normal)
         {
             TypeDefine = typeDefine;
@@ -55,6 +61,10 @@ namespace BelviLix.Interop
                     return Format(Direction.X, Direction.Y, Direction.Z);
                 case "/part/normal/wcs":
                     return Format(Normal.X, Normal.Y, Normal.Z);
+            }
+            if (SetValueOfComputed.TryGetValue(path, out string setPath) && Attributes.TryGetValue(setPath, out string setValue))
+            {
+                return setValue;
             }
             if (!Attributes.TryGetValue(path, out string value))
             {

@@ -38,6 +38,11 @@ namespace BelviLix.Interop
         public string ClassName { get; set; }
 
         public List<string> Variants { get; set; } = new List<string>();
+
+        /// <summary>
+        /// The variant that the product was last added for, when it was added for a variant.
+        /// </summary>
+        public string RequestedVariant { get; set; }
     }
 
     public class Project

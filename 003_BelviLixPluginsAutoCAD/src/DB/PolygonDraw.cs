@@ -21,7 +21,8 @@ namespace BelviLix.Plugins.AutoCAD.DB
         /// <summary>
         /// Asks for points until the user ends, drawing a line from each point to the next and,
         /// for three points or more, from the last back to the first. Gives the points in world
-        /// coordinates.
+        /// coordinates; when the user cancels, the lines drawn so far are erased and no points
+        /// are given.
         /// </summary>
         public List<Point3D> StartPolygonDraw(string prompt)
         {
@@ -36,6 +37,12 @@ namespace BelviLix.Plugins.AutoCAD.DB
                     options.UseBasePoint = true;
                 }
                 PromptPointResult result = document.Editor.GetPoint(options);
+                if (result.Status == PromptStatus.Cancel)
+                {
+                    ACADUtils.DeleteEntities(LineEntities);
+                    LineEntities.Clear();
+                    return new List<Point3D>();
+                }
                 if (result.Status != PromptStatus.OK)
                 {
                     break;

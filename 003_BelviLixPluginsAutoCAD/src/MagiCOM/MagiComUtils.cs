@@ -182,7 +182,7 @@ namespace BelviLix.Plugins.MagiCOM
                 { "/part/usercode", userCode },
                 { "/part/variant/id", variantId },
                 { "/part/system/id", systemId },
-                { "/part/qv_sizingflow/ls", airFlow.ToString(CultureInfo.InvariantCulture) },
+                { "/part/qv_set/ls", airFlow.ToString(CultureInfo.InvariantCulture) },
                 { "/internal/part/cooling/p/w", coolingPower.ToString(CultureInfo.InvariantCulture) },
                 { "/internal/part/heating/p/w", heatingPower.ToString(CultureInfo.InvariantCulture) }
             };

@@ -5,11 +5,14 @@ namespace BelviLix.Plugins.Utilities.XMLSerialization
 {
     public static class XmlSerializeUtils
     {
+        /// <summary>
+        /// The object as XML of its own class, whose name is the root element.
+        /// </summary>
         public static string SerializeObject<T>(T obj)
         {
             using (StringWriter writer = new StringWriter())
             {
-                new XmlSerializer(typeof(T)).Serialize(writer, obj);
+                new XmlSerializer(obj.GetType()).Serialize(writer, obj);
                 return writer.ToString();
             }
         }
