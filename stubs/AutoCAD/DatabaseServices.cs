@@ -1,7 +1,7 @@
 // Stand-in for AutoCAD's drawing database (Autodesk.AutoCAD.DatabaseServices): a database that
 // keeps its objects by handle, with transactions, extension dictionaries and Xrecords, and
 // entities that can be erased and moved. Changes take effect at once; a transaction that is not
-// committed is not rolled back.
+// committed is not rolled back. Opening an object for write needs its document locked.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -100,6 +100,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public TransactionManager TransactionManager { get; }
 
         /// <summary>
+        /// The locks held on the database's document.
+        /// </summary>
+        internal int LockCount { get; set; }
+
+        /// <summary>
         /// The model space, where entities are drawn.
         /// </summary>
         public ObjectId CurrentSpaceId { get; }
@@ -168,6 +173,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (obj.IsErased && !openErased)
             {
                 throw new InvalidOperationException("eWasErased");
+            }
+            if (mode == OpenMode.ForWrite && id.Database.LockCount == 0)
+            {
+                throw new InvalidOperationException("eLockViolation");
             }
             return obj;
         }

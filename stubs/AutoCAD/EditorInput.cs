@@ -125,7 +125,7 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         /// <summary>
-        /// Reads a point in user coordinates and gives it in world coordinates.
+        /// Reads a point; as in AutoCAD, it is given in the current user coordinates.
         /// </summary>
         public PromptPointResult GetPoint(PromptPointOptions options)
         {
@@ -143,8 +143,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 double[] c = answer.Split(',').Select(v => double.TryParse(v.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
                 if ((c.Length == 2 || c.Length == 3) && !c.Any(double.IsNaN))
                 {
-                    Point3d point = new Point3d(c[0], c[1], c.Length == 3 ? c[2] : 0);
-                    return new PromptPointResult(PromptStatus.OK, point.TransformBy(CurrentUserCoordinateSystem));
+                    return new PromptPointResult(PromptStatus.OK, new Point3d(c[0], c[1], c.Length == 3 ? c[2] : 0));
                 }
                 WriteMessage("\nPoint or option keyword required.");
             }

@@ -1,7 +1,8 @@
 // Stand-in for AutoCAD's runtime (Autodesk.AutoCAD.Runtime): plug-in loading and commands.
 // CommandHost is what AutoCAD does with a loaded assembly: it creates its
 // IExtensionApplication class and calls Initialize, finds its commands by their CommandMethod
-// attribute, and runs a command by creating the command's class once and calling the method.
+// attribute, and runs a command by creating the command's class once and calling the method,
+// with the active document locked unless the command is registered with CommandFlags.Session.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,7 +45,7 @@ namespace Autodesk.AutoCAD.Runtime
 
     public static class CommandHost
     {
-        private static readonly Dictionary<string, MethodInfo> commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, (MethodInfo Method, CommandFlags Flags)> commands = new Dictionary<string, (MethodInfo, CommandFlags)>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<Type, object> commandObjects = new Dictionary<Type, object>();
 
         /// <summary>
@@ -58,7 +59,7 @@ namespace Autodesk.AutoCAD.Runtime
             {
                 foreach (CommandMethodAttribute attribute in method.GetCustomAttributes<CommandMethodAttribute>())
                 {
-                    commands[attribute.GlobalName] = method;
+                    commands[attribute.GlobalName] = (method, attribute.Flags);
                 }
             }
             foreach (Type type in types.Where(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract))
@@ -73,11 +74,12 @@ namespace Autodesk.AutoCAD.Runtime
         public static bool Run(string commandLine)
         {
             string name = commandLine.Split(' ')[0];
-            if (!commands.TryGetValue(name, out MethodInfo method))
+            if (!commands.TryGetValue(name, out (MethodInfo Method, CommandFlags Flags) command))
             {
                 Console.WriteLine("Unknown command \"" + name + "\".");
                 return false;
             }
+            MethodInfo method = command.Method;
             object target = null;
             if (!method.IsStatic && !commandObjects.TryGetValue(method.DeclaringType, out target))
             {
@@ -86,7 +88,10 @@ namespace Autodesk.AutoCAD.Runtime
             }
             try
             {
-                method.Invoke(target, null);
+                using ((command.Flags & CommandFlags.Session) != 0 ? null : ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.LockDocument())
+                {
+                    method.Invoke(target, null);
+                }
             }
             catch (TargetInvocationException e)
             {

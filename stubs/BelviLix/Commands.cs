@@ -47,7 +47,8 @@ namespace BelviLix.Interop
                 { "/part/variant/id", product.RequestedVariant ?? product.Variants.FirstOrDefault() ?? product.Id },
                 { "/part/system/id", string.Empty }
             };
-            new BelviLixInterface().CreatePart(typeDefine, product.ClassName, product.Id, attributes, new string[0], point.Value, new Vector3d(1, 0, 0), new Vector3d(0, 0, 1));
+            new BelviLixInterface().CreatePart(typeDefine, product.ClassName, product.Id, attributes, new string[0], point.Value.TransformBy(editor.CurrentUserCoordinateSystem),
+                new Vector3d(1, 0, 0), new Vector3d(0, 0, 1));
         }
     }
 }

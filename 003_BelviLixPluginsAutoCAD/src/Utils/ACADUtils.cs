@@ -11,7 +11,7 @@ using BelviLix.Plugins.MagiCOM;
 namespace BelviLix.Plugins.AutoCAD.Utils
 {
     /// <summary>
-    /// Helpers on the active AutoCAD document.
+    /// Helpers on the active AutoCAD document; those that write lock it.
     /// </summary>
     public static class ACADUtils
     {
@@ -65,6 +65,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         {
             try
             {
+                using (ActiveDocument.LockDocument())
                 using (Transaction tr = ActiveDocument.Database.TransactionManager.StartTransaction())
                 {
                     foreach (Entity entity in entities)
@@ -85,6 +86,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         {
             try
             {
+                using (ActiveDocument.LockDocument())
                 using (Transaction tr = ActiveDocument.Database.TransactionManager.StartTransaction())
                 {
                     tr.GetObject(GetObjectId(handle), OpenMode.ForWrite).Erase();

@@ -8,7 +8,8 @@ using BelviLix.Plugins.MagiCOM;
 namespace BelviLix.Plugins.AutoCAD.Utils
 {
     /// <summary>
-    /// Lets the user place drawn objects.
+    /// Lets the user place drawn objects. The points the user gives are in the current UCS; the
+    /// drawing is written with the document locked.
     /// </summary>
     public static class JigglerUtils
     {
@@ -34,7 +35,9 @@ namespace BelviLix.Plugins.AutoCAD.Utils
             {
                 return JigglingResult.CANCEL;
             }
-            Matrix3d move = Matrix3d.Displacement(new Vector3d(result.Value.X - basePoint.X, result.Value.Y - basePoint.Y, 0));
+            Point3d target = result.Value.TransformBy(document.Editor.CurrentUserCoordinateSystem);
+            Matrix3d move = Matrix3d.Displacement(new Vector3d(target.X - basePoint.X, target.Y - basePoint.Y, 0));
+            using (document.LockDocument())
             using (Transaction tr = document.Database.TransactionManager.StartTransaction())
             {
                 foreach (string handle in handles)
@@ -64,17 +67,24 @@ namespace BelviLix.Plugins.AutoCAD.Utils
             {
                 return null;
             }
+            // The rectangle's sides follow the axes of the UCS in which the corners are given.
+            Matrix3d ucs = document.Editor.CurrentUserCoordinateSystem;
             Point3d a = first.Value;
             Point3d c = second.Value;
-            List<Point3D> corners = new List<Point3D> { new Point3D(a.X, a.Y, a.Z), new Point3D(c.X, a.Y, a.Z), new Point3D(c.X, c.Y, a.Z), new Point3D(a.X, c.Y, a.Z) };
+            Point3d[] ucsCorners = { a, new Point3d(c.X, a.Y, a.Z), new Point3d(c.X, c.Y, a.Z), new Point3d(a.X, c.Y, a.Z) };
+            List<Point3D> corners = new List<Point3D>();
 
             rectangle = new Polyline { Closed = true, Elevation = a.Z };
-            for (int i = 0; i < corners.Count; i++)
+            for (int i = 0; i < ucsCorners.Length; i++)
             {
-                rectangle.AddVertexAt(i, new Point2d(corners[i].X, corners[i].Y), 0, 0, 0);
+                rectangle.AddVertexAt(i, new Point2d(ucsCorners[i].X, ucsCorners[i].Y), 0, 0, 0);
+                Point3d corner = ucsCorners[i].TransformBy(ucs);
+                corners.Add(new Point3D(corner.X, corner.Y, corner.Z));
             }
+            rectangle.TransformBy(ucs);
             if (drawRectangle)
             {
+                using (document.LockDocument())
                 using (Transaction tr = document.Database.TransactionManager.StartTransaction())
                 {
                     ((BlockTableRecord)tr.GetObject(document.Database.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(rectangle);

@@ -6,7 +6,8 @@ namespace BelviLix.Plugins.AutoCAD.Utils
 {
     /// <summary>
     /// Keeps texts in an object's extension dictionary: a dictionary per application holding one
-    /// Xrecord per key. AutoCAD limits the length of one string, so a text is kept in pieces.
+    /// Xrecord per key. AutoCAD limits the length of one string, so a text is kept in pieces. The
+    /// commands run in the application context, so writes lock the document.
     /// </summary>
     public static class XDataUtils
     {
@@ -15,6 +16,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         public static void SetXrecord(string handle, string appName, string key, string data)
         {
             Database db = ACADUtils.ActiveDocument.Database;
+            using (ACADUtils.ActiveDocument.LockDocument())
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 DBObject obj = tr.GetObject(ACADUtils.GetObjectId(handle), OpenMode.ForWrite);

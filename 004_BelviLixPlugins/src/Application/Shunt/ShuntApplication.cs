@@ -20,6 +20,20 @@ namespace BelviLix.Plugins.Application.Shunt
         private readonly string pluginName;
         private readonly string loggingConfigurationFile;
 
+        /// <summary>
+        /// The platform loads the plugin into its own process, whose configuration has no binding
+        /// redirects for the plugin's packages: an assembly asked for in another version is the
+        /// one of that name beside the plugin's assemblies.
+        /// </summary>
+        static ShuntApplication()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
+            {
+                string path = Path.Combine(Path.GetDirectoryName(typeof(ShuntApplication).Assembly.Location), new AssemblyName(args.Name).Name + ".dll");
+                return File.Exists(path) ? Assembly.LoadFrom(path) : null;
+            };
+        }
+
         protected ShuntApplication(string pluginName_, string loggingConfigurationFile_)
         {
             pluginName = pluginName_;
