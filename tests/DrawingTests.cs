@@ -12,7 +12,7 @@ namespace BelviLix.Plugins.Tests
 
         protected DrawingTests()
         {
-            DocumentCollection documents = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager;
+            DocumentCollection documents = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
             documents.MdiActiveDocument = documents.Add(null);
             Project.Current = new Project { Version = 20174100 };
             Project.Current.Heating.Add(new ProjectSystem { Id = "H1", Name = "Radiators", Type = 2, Temp1 = 70, Temp2 = 40 });

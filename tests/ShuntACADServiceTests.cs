@@ -68,15 +68,17 @@ namespace BelviLix.Plugins.Tests
         }
 
         [Fact]
-        public void UpdateShuntDataReadsTheUnitsValuesAndItsSystemsTemperaturesByIndex()
+        public void UpdateShuntDataReadsTheValuesBelviLixComputesForTheUnitAndItsSystemsTemperaturesByIndex()
         {
-            string handle = DrawShunt(new Dictionary<string, string>
+            // The unit's set values are written as an update writes them through MagiComUtils.
+            string handle = DrawShunt(new Dictionary<string, string>());
+            Assert.True(service.UpdateShuntUnit(new Shunt { Handle = handle, CValve = new Valve() }, new Shunt
             {
-                { "/part/shunt/drivingpressure/pa", "31000" },
-                { "/part/shunt/primary/qv/ls", "0.42" },
-                { "/part/shunt/secondary/qv/ls", "0.8" },
-                { "/part/shunt/secondary/dp/pa", "12500.5" }
-            });
+                PrimCircuit = new PrimaryCircuit { DrivingPressure_Pa = 31000, Flow_ls = 0.42 },
+                SecCircuit = new SecondaryCircuit { TempSupply = "70", TempReturn = "40" },
+                CValve = new Valve(),
+                BValve = new Valve()
+            }));
             Shunt shunt = new Shunt { Handle = handle, PrimCircuit = new PrimaryCircuit { SystemId1 = "H2" }, SecCircuit = new SecondaryCircuit { SystemId1 = "H1" } };
 
             service.UpdateShuntData(ref shunt, MagiComUtils.GetMagiComUtilsInstance().GetSystems("heating"), null);
@@ -85,8 +87,8 @@ namespace BelviLix.Plugins.Tests
             Assert.Equal(0.42, shunt.PrimCircuit.Flow_ls);
             Assert.Equal("35", shunt.PrimCircuit.TempSupply);
             Assert.Equal("28", shunt.PrimCircuit.TempReturn);
-            Assert.Equal(0.8, shunt.SecCircuit.Flow_ls);
-            Assert.Equal(12500.5, shunt.SecCircuit.PressureDrop_pa);
+            Assert.Equal(0.42, shunt.SecCircuit.Flow_ls);
+            Assert.Equal(0, shunt.SecCircuit.PressureDrop_pa);
             Assert.Equal("70", shunt.SecCircuit.TempSupply);
             Assert.Equal("40", shunt.SecCircuit.TempReturn);
         }

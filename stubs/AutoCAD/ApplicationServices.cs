@@ -76,10 +76,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
     }
 
-    public static class Application
-    {
-        public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
-    }
 }
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core

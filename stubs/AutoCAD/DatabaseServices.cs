@@ -64,26 +64,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             return Database == other.Database && Handle.Value == other.Handle.Value;
         }
-
-        public override bool Equals(object obj)
-        {
-            return obj is ObjectId other && Equals(other);
-        }
-
-        public override int GetHashCode()
-        {
-            return Handle.Value.GetHashCode();
-        }
-
-        public static bool operator ==(ObjectId a, ObjectId b)
-        {
-            return a.Equals(b);
-        }
-
-        public static bool operator !=(ObjectId a, ObjectId b)
-        {
-            return !a.Equals(b);
-        }
     }
 
     public class Database
@@ -164,13 +144,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode)
         {
-            return GetObject(id, mode, false);
-        }
-
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
-        {
             DBObject obj = id.Database.Find(id.Handle.Value);
-            if (obj.IsErased && !openErased)
+            if (obj.IsErased)
             {
                 throw new InvalidOperationException("eWasErased");
             }
@@ -215,10 +190,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public void UpgradeOpen()
-        {
-        }
-
         public void Erase()
         {
             IsErased = true;
@@ -227,7 +198,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public abstract class Entity : DBObject
     {
-        public abstract void TransformBy(Matrix3d transform);
+        public virtual void TransformBy(Matrix3d transform)
+        {
+            throw new NotSupportedException(GetType().Name + " is not moved here.");
+        }
     }
 
     public class BlockTableRecord : DBObject, IEnumerable<ObjectId>
@@ -281,16 +255,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public TypedValue(int typeCode, object value)
         {
-            TypeCode = (short)typeCode;
             Value = value;
         }
-
-        public short TypeCode { get; }
 
         public object Value { get; }
     }
 
-    public class ResultBuffer : IDisposable
+    public class ResultBuffer
     {
         private readonly TypedValue[] values;
 
@@ -302,10 +273,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public TypedValue[] AsArray()
         {
             return (TypedValue[])values.Clone();
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -322,12 +289,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d StartPoint { get; set; }
 
         public Point3d EndPoint { get; set; }
-
-        public override void TransformBy(Matrix3d transform)
-        {
-            StartPoint = StartPoint.TransformBy(transform);
-            EndPoint = EndPoint.TransformBy(transform);
-        }
 
         /// <summary>
         /// Adds the points where this line and another line meet within both of their lengths.
@@ -381,24 +342,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double Elevation { get; set; }
 
-        public int NumberOfVertices => vertices.Count;
-
         public void AddVertexAt(int index, Point2d point, double bulge, double startWidth, double endWidth)
         {
             vertices.Insert(index, point);
         }
 
-        public Point3d GetPoint3dAt(int index)
-        {
-            return new Point3d(vertices[index].X, vertices[index].Y, Elevation);
-        }
-
+        /// <summary>
+        /// Moves the vertices. Here a polyline stays parallel to the XY plane, at the elevation
+        /// that its vertices reach.
+        /// </summary>
         public override void TransformBy(Matrix3d transform)
         {
+            double elevation = Elevation;
             for (int i = 0; i < vertices.Count; i++)
             {
-                Point3d p = GetPoint3dAt(i).TransformBy(transform);
+                Point3d p = new Point3d(vertices[i].X, vertices[i].Y, elevation).TransformBy(transform);
                 vertices[i] = new Point2d(p.X, p.Y);
+                Elevation = p.Z;
             }
         }
     }

@@ -64,8 +64,6 @@ namespace Autodesk.AutoCAD.EditorInput
             this.ids = ids;
         }
 
-        public int Count => ids.Length;
-
         public ObjectId[] GetObjectIds()
         {
             return (ObjectId[])ids.Clone();

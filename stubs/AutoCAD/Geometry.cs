@@ -130,8 +130,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public int Count => points.Count;
 
-        public Point3d this[int index] => points[index];
-
         public void Add(Point3d point)
         {
             points.Add(point);

@@ -27,7 +27,7 @@ namespace BelviLix.Interop
 
         private static void InsertDamper(string className, string typeDefine)
         {
-            Editor editor = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
+            Editor editor = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
             PromptResult productId = editor.GetString("\nProduct ID");
             PromptResult userCode = productId.Status == PromptStatus.OK ? editor.GetString("\nUser code") : productId;
             PromptPointResult point = userCode.Status == PromptStatus.OK ? editor.GetPoint("\nInsertion point") : null;

@@ -1,6 +1,7 @@
 // Stand-in for a BelviLix part (see Project.cs): a drawing entity with a type define, a class,
 // attributes by path and the parts of its package. A value that BelviLix computes from a set
-// value is, as the stand-in balances nothing, the set value where that is written.
+// value is, as the stand-in balances nothing, the set value where that is written, and a shunt's
+// secondary pressure drop is 0.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,7 +14,10 @@ namespace BelviLix.Interop
     {
         private static readonly Dictionary<string, string> SetValueOfComputed = new Dictionary<string, string>
         {
-            { "/part/qv_sizingflow/ls", "/part/qv_set/ls" }
+            { "/part/qv_sizingflow/ls", "/part/qv_set/ls" },
+            { "/part/shunt/drivingpressure/pa", "/part/shunt/drivingpressure/min/pa" },
+            { "/part/shunt/primary/qv/ls", "/part/shunt/qv_sizing/ls" },
+            { "/part/shunt/secondary/qv/ls", "/part/shunt/qv_sizing/ls" }
         };
 
         public Part(string typeDefine, string className, Point3d position, Vector3d direction, Vector3d normal)
@@ -68,6 +72,10 @@ namespace BelviLix.Interop
             }
             if (!Attributes.TryGetValue(path, out string value))
             {
+                if (path == "/part/shunt/secondary/dp/pa")
+                {
+                    return "0";
+                }
                 throw new KeyNotFoundException("The part has no attribute " + path);
             }
             return value;

@@ -1,7 +1,8 @@
 // Stand-in for the BelviLix host, the AutoCAD add-on whose project the plug-ins work on: the
-// open project (its version, its heating, cooling and ventilation systems and the products
-// added to it) and its parts, kept as objects of the AutoCAD stand-in's drawing. It computes no
-// flows or pressures: a part's values are the attributes written to it.
+// open project (its version, its heating, cooling and ventilation systems, the products added
+// to it and the parts its file holds) and its parts, kept as objects of the AutoCAD stand-in's
+// drawing. It computes no flows or pressures: a part's values are the attributes written to
+// it (see Part.cs).
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
@@ -45,6 +46,36 @@ namespace BelviLix.Interop
         public string RequestedVariant { get; set; }
     }
 
+    public class PartAttribute
+    {
+        [XmlAttribute]
+        public string Path { get; set; }
+
+        [XmlAttribute]
+        public string Value { get; set; }
+    }
+
+    /// <summary>
+    /// A part that the project file holds, such as a pipe, drawn when the project opens.
+    /// </summary>
+    public class ProjectPart
+    {
+        [XmlAttribute]
+        public string TypeDefine { get; set; }
+
+        [XmlAttribute]
+        public string ClassName { get; set; }
+
+        [XmlAttribute]
+        public double X { get; set; }
+
+        [XmlAttribute]
+        public double Y { get; set; }
+
+        [XmlElement("Attribute")]
+        public List<PartAttribute> Attributes { get; set; } = new List<PartAttribute>();
+    }
+
     public class Project
     {
         /// <summary>
@@ -65,6 +96,9 @@ namespace BelviLix.Interop
         public List<ProjectSystem> Ventilation { get; set; } = new List<ProjectSystem>();
 
         public List<Product> Products { get; set; } = new List<Product>();
+
+        [XmlArrayItem("Part")]
+        public List<ProjectPart> Parts { get; set; } = new List<ProjectPart>();
 
         public static Project Open(string fileName)
         {

@@ -39,12 +39,6 @@ namespace EO.WebBrowser
 
     public class JSExtInvokeArgs : EventArgs
     {
-        public JSExtInvokeArgs(string functionName, object[] arguments)
-        {
-            FunctionName = functionName;
-            Arguments = arguments;
-        }
-
         public string FunctionName { get; }
 
         public object[] Arguments { get; }

@@ -17,11 +17,6 @@ namespace Autodesk.Windows
 
     public class RibbonItemEventArgs : EventArgs
     {
-        public RibbonItemEventArgs(RibbonItem item)
-        {
-            Item = item;
-        }
-
         public RibbonItem Item { get; }
     }
 
