@@ -190,10 +190,29 @@ namespace BelviLix.Plugins.ELMEVIK.ConnectionModule
         }
 
         /// <summary>
-        /// This runs on a thread-pool thread of System.Timers.Timer rather than the UI thread.
+        /// The timer raises this on a thread-pool thread, so the check and the send are passed to
+        /// the UI thread, which owns the browser control and sets the loaded flag. A failed send
+        /// is shown and ends the dialog.
         /// </summary>
         private void CheckShuntopacLoadedEvent(object sender, System.Timers.ElapsedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(() =>
+                {
+                    try
+                    {
+                        CheckShuntopacLoadedEvent(sender, e);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(this, ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                        HideBrowserView();
+                    }
+                });
+                return;
+            }
+
             if (!ShuntopacLoaded)
             {
                 return;
