@@ -202,7 +202,7 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
 
                                 if (selectionData.Prompt.Contains("SUPPLY"))
                                 {
-                                    if ((objectTypeName == "Pipe/supply" || objectTypeName.Contains("Open end")) && !string.IsNullOrEmpty(systemIndex))
+                                    if ((objectTypeName == "Pipe/supply" || objectTypeName.Contains("Open end")) && systemIndex != "-1")
                                     {
                                         selectionData.Pressure = magiComUtils.GetPartAttribute<double>(selectedAcadHandle, "/part/ptot_sizingflow/pa");
                                         // The temperature comes from the project system at that
@@ -224,7 +224,7 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
                                 }
                                 else if (selectionData.Prompt.Contains("RETURN"))
                                 {
-                                    if ((objectTypeName == "Pipe/return" || objectTypeName.Contains("Open end")) && !string.IsNullOrEmpty(systemIndex))
+                                    if ((objectTypeName == "Pipe/return" || objectTypeName.Contains("Open end")) && systemIndex != "-1")
                                     {
                                         // Supply and return must be in the same system. The supply
                                         // SystemID is set during the first pick.
@@ -305,8 +305,8 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
         }
         
         /// <summary>
-        /// Returns the primary pressure difference, or null when the two picks are in different
-        /// systems.
+        /// Returns the primary pressure difference, or null when a pick is cancelled or the two
+        /// picks are in different systems.
         /// </summary>
         public override double? ReadPrimCircuitPipeData(List<BelviLixProjectSystem> systems)
         {
@@ -321,8 +321,8 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
                 new PipeSelectionData("Select the outermost part of RETURN pipe in the primary circuit")
             };
 
-            // Walks both picks. Stepping a back in the catch repeats the same prompt after a bad
-            // pick.
+            // Walks both picks. Stepping a back repeats the same prompt after a bad pick or an
+            // empty selection.
             for (int a = 0; a < pipesList.Count; a++)
             {
                 PipeSelectionData selectionData = pipesList[a];
@@ -347,7 +347,7 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
                             if ((selectionData.Prompt.Contains("SUPPLY") && objectTypeName == "Pipe/supply") ||
                                 (selectionData.Prompt.Contains("RETURN") && objectTypeName == "Pipe/return") || objectTypeName.Contains("Open end"))
 							{
-                                if(!string.IsNullOrEmpty(systemIndex))
+                                if(systemIndex != "-1")
 								{
 									selectionData.Pressure = magiComUtils.GetPartAttribute<double>(selectedAcadHandle, "/part/ptot_sizingflow/pa");
 									// Moves to the next selected handle. The last valid handle's
@@ -365,6 +365,14 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
                         }
                     }
                 }                
+                else if (returnValue == SelectObjectsRetVal.CANCELED)
+                {
+                    return null;
+                }
+                else
+                {
+                    a--;
+                }
             }
 
             if (pipesList[0].SystemID != pipesList[1].SystemID)
@@ -547,12 +555,14 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
                     Point3D location = magiComUtils.GetPartAttribute<Point3D>(belviLixshunt_.Handle, "/part/position/wcs");
                     Vector3D direction = magiComUtils.GetPartAttribute<Vector3D>(belviLixshunt_.Handle, "/part/direction/wcs");
                     Vector3D normal = magiComUtils.GetPartAttribute<Vector3D>(belviLixshunt_.Handle, "/part/normal/wcs");
-                    magiComUtils.ErasePart(belviLixshunt_.Handle);
 
                     int version = magiComUtils.GetVersion();
                     string insertedShuntAcadHandle = CreateShunt(updatedShunt_, version, location, direction, normal);
                     if (AcadHandlesList.IsRealAcadHandle(insertedShuntAcadHandle))
                     {
+                        // The old unit is erased only once the new one exists, so a failed creation
+                        // leaves it in the drawing.
+                        magiComUtils.ErasePart(belviLixshunt_.Handle);
                         updatedShunt_.Handle = insertedShuntAcadHandle;
                         // The system ids are carried over from the old unit before the XML is
                         // written, so the stored data keeps the original connections.
@@ -591,11 +601,11 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
                 Vector3D direction = magiComUtils.GetPartAttribute<Vector3D>(shunt_.Handle, "/part/direction/wcs");
                 Vector3D normal = magiComUtils.GetPartAttribute<Vector3D>(shunt_.Handle, "/part/normal/wcs");
                 string shuntData = XDataUtils.GetXrecord(shunt_.Handle, XRecAppName, XRecAppKey);
-                magiComUtils.ErasePart(shunt_.Handle);
 
                 string insertedShuntAcadHandle = CreateShunt(shunt_, magiComUtils.GetVersion(), location, -direction, normal);
                 if (AcadHandlesList.IsRealAcadHandle(insertedShuntAcadHandle))
                 {
+                    magiComUtils.ErasePart(shunt_.Handle);
                     shunt_.Handle = insertedShuntAcadHandle;
                     XDataUtils.SetXrecord(insertedShuntAcadHandle, XRecAppName, XRecAppKey, shuntData);
                     return true;
@@ -637,7 +647,8 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
 
         /// <summary>
         /// Order matters here. The temporary database must exist when the device is added and is
-        /// deleted only afterwards. A nonzero return code counts as a failure.
+        /// deleted only afterwards, also when the add fails. A nonzero return code counts as a
+        /// failure.
         /// </summary>
         private void AddShuntToBelviLixProject(Models.Shunt.Shunt shunt_)
         {
@@ -648,12 +659,17 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
             string productId = shunt_.LengthLimitedProductID(30);
             string epmProductId = productId;
 
-            if (magiComUtils.AddDeviceToBelviLixProject(shunt_.QpdFileName, "hShuntStationType", shunt_.UserCode, epmProductId, productId) != 0)
+            try
             {
-                throw new Exception();
+                if (magiComUtils.AddDeviceToBelviLixProject(shunt_.QpdFileName, "hShuntStationType", shunt_.UserCode, epmProductId, productId) != 0)
+                {
+                    throw new Exception();
+                }
             }
-
-            DeleteTempDatabase(shunt_);
+            finally
+            {
+                DeleteTempDatabase(shunt_);
+            }
         }
 
         /// <summary>
@@ -686,8 +702,8 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
                             GetShuntPPDialogAttributeList(),
                             shunt_.PrimCircuit.Flow_ls.ToString(cultureInfoProvider),
                             shunt_.PrimCircuit.DrivingPressure_Pa.ToString(cultureInfoProvider),
-                            shunt_.CValve.DPMin_Pa.ToString(),
-                            shunt_.CValve.DPMax_Pa.ToString(),
+                            shunt_.CValve.DPMin_Pa.ToString(cultureInfoProvider),
+                            shunt_.CValve.DPMax_Pa.ToString(cultureInfoProvider),
                             ((int)Models.Shunt.Shunt.DeltaTMode.Sizing).ToString(cultureInfoProvider),
                             shunt_.DeltaT().ToString(cultureInfoProvider),
                             5.0.ToString(cultureInfoProvider),

@@ -205,7 +205,7 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                     // decides which power is written. Temp1 above Temp2 writes the heating power
                     // and Temp1 below Temp2 writes the cooling power, both to the p_heating
                     // attribute. Equal temperatures write nothing.
-                    if(system.SystemTypeID == MagiDefines.EWA_SystemType.H_AND_C)
+                    if(system?.SystemTypeID == MagiDefines.EWA_SystemType.H_AND_C)
                     {
                         if (system?.Temp1 > system?.Temp2)
                         {
