@@ -26,7 +26,7 @@ namespace BelviLix.Plugins.AutoCAD.ELMEVIK
             // The connection module is assigned before the version, title and customer data are
             // set; the base class is not shown reading it here, so keep it first in case base
             // members depend on it.
-            ShuntConnModule = new TTMCM();
+            ShuntConnModule = new ELMEVIKConnectionModule();
             PluginVersion = base.GetAssemblyPluginVersion();
             AppName = base.GetAssemblyTitle();
             // Must run after AppName is assigned, because SetCustomerData copies AppName into

@@ -90,8 +90,8 @@ namespace BelviLix.Plugins.ELMEVIK.ConnectionModule
 
         private void OnClosing(object sender, CancelEventArgs e)
         {
-            // Closing is cancelled and the window only hidden, so the static instance in TTMCM
-            // stays reusable; Hide also ends ShowDialog.
+            // Closing is cancelled and the window only hidden, so the static instance in
+            // ELMEVIKConnectionModule stays reusable; Hide also ends ShowDialog.
             this.Hide();
             e.Cancel = true;
         }

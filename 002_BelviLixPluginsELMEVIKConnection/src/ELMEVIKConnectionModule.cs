@@ -10,7 +10,7 @@ using BelviLix.Plugins.Utilities.XMLSerialization;
 
 namespace BelviLix.Plugins.ELMEVIK.ConnectionModule
 {
-    public class TTMCM : ShuntConnectionModule
+    public class ELMEVIKConnectionModule : ShuntConnectionModule
     {
         /// <summary>
         /// One view is shared by every operation and call, so its browser engine and loaded page
