@@ -111,12 +111,12 @@ namespace BelviLix.Plugins.ELMEVIK.ConnectionModule
                     case "UpdateProduct":
                         // The first argument from the page is the resulting shunt XML; a
                         // non-string argument is added as null.
-                        CalcProgOutputList.Add((e.Arguments as object[])[0] as string);
+                        CalcProgOutputList.Add(e.Arguments[0] as string);
                         DialogResult = true;
                         HideBrowserView();
                         break;
                     case "RecalculateProduct":
-                        CalcProgOutputList.Add((e.Arguments as object[])[0] as string);
+                        CalcProgOutputList.Add(e.Arguments[0] as string);
                         // ShuntIndex has already been advanced when the input was sent, so a value
                         // below the count means more inputs remain; reloading the page raises the
                         // loaded event again and the timer sends the next one.

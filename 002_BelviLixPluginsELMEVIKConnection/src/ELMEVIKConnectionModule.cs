@@ -32,7 +32,6 @@ namespace BelviLix.Plugins.ELMEVIK.ConnectionModule
                     shuntView = new CalcProgramView(pluginVersion, applicationName);
                 }
 
-                Shunt shuntOutput = new Shunt();
                 InitShuntSelectionView(inputList, CalcProgramView.OperationModes.Insert);
                 // ShowDialog returns when the view hides itself, either after the page reports a
                 // result or when closing is turned into a hide.
@@ -42,7 +41,7 @@ namespace BelviLix.Plugins.ELMEVIK.ConnectionModule
                 // method falls through to return null without a message.
                 if (shuntView.CalcProgOutputList.Count > 0 && !string.IsNullOrEmpty(shuntView.CalcProgOutputList[0]))
                 {
-                    shuntOutput = XmlSerializeUtils.DeserializeObject<Shunt>(shuntView.CalcProgOutputList[0]);
+                    Shunt shuntOutput = XmlSerializeUtils.DeserializeObject<Shunt>(shuntView.CalcProgOutputList[0]);
                     // Any other status goes to the catch below through the bare exception, so the
                     // user sees an error and the caller gets null.
                     if (shuntOutput.CalcStatus == (int)ShuntCalcProgStatuses.DataValid || shuntOutput.CalcStatus == (int)ShuntCalcProgStatuses.DataValidationSkipped)
@@ -73,7 +72,6 @@ namespace BelviLix.Plugins.ELMEVIK.ConnectionModule
             {
                 shuntView = new CalcProgramView(pluginVersion, applicationName);
             }
-            var shuntOutput = new Shunt();
             InitShuntSelectionView(inputList, CalcProgramView.OperationModes.Update);
             // Here the dialog is shown outside the try, so an exception thrown while showing it
             // reaches the caller instead of the message box.
@@ -82,7 +80,7 @@ namespace BelviLix.Plugins.ELMEVIK.ConnectionModule
             {
                 if (shuntView.CalcProgOutputList.Count > 0 && !string.IsNullOrEmpty(shuntView.CalcProgOutputList[0]))
                 {
-                    shuntOutput = XmlSerializeUtils.DeserializeObject<Shunt>(shuntView.CalcProgOutputList[0]);
+                    var shuntOutput = XmlSerializeUtils.DeserializeObject<Shunt>(shuntView.CalcProgOutputList[0]);
                     if (shuntOutput.CalcStatus == (int)ShuntCalcProgStatuses.DataValid || shuntOutput.CalcStatus == (int)ShuntCalcProgStatuses.DataValidationSkipped)
                     {
                         return shuntOutput;

@@ -406,11 +406,10 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
 							string shuntData = XDataUtils.GetXrecord(shuntHandle, XRecAppName, XRecAppKey);
 							if (!string.IsNullOrEmpty(shuntData))
 							{
-								Models.Shunt.Shunt shunt = new Models.Shunt.Shunt();
 								// The model is rebuilt from the Xrecord. The handle and system ids
 								// are then taken from the drawing, so they always reflect the
 								// current object.
-								shunt = XmlSerializeUtils.DeserializeObject<Models.Shunt.Shunt>(shuntData);
+								Models.Shunt.Shunt shunt = XmlSerializeUtils.DeserializeObject<Models.Shunt.Shunt>(shuntData);
 
 								shunt.Handle = shuntHandle;
 								shunt.PrimCircuit.SystemId1 = magiComUtils.GetPartAttribute<string>(shuntHandle, "/part/system/id");
@@ -507,7 +506,7 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
                 magiComUtils.SetPartAttribute(belviLixShunt.Handle, "/part/shunt/qv_sizing/ls", updatedShunt.PrimCircuit.Flow_ls);
                 // The delta-T mode is written as the enum name here. CreateShunt passes its
                 // integer value instead.
-                magiComUtils.SetPartAttribute(belviLixShunt.Handle, "/part/shunt/deltaTmode/id", (Models.Shunt.Shunt.DeltaTMode.Sizing).ToString());
+                magiComUtils.SetPartAttribute(belviLixShunt.Handle, "/part/shunt/deltaTmode/id", Models.Shunt.Shunt.DeltaTMode.Sizing.ToString());
                 magiComUtils.SetPartAttribute(belviLixShunt.Handle, "/part/shunt/deltat/c", updatedShunt.DeltaT().ToString(CultureInfo.InvariantCulture));
 
                 switch (belviLixShunt.CValve.Type)
@@ -657,11 +656,10 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
             // The product id is cut to 30 characters. The same value is passed for both product id
             // arguments.
             string productId = shunt_.LengthLimitedProductID(30);
-            string epmProductId = productId;
 
             try
             {
-                if (magiComUtils.AddDeviceToBelviLixProject(shunt_.QpdFileName, "hShuntStationType", shunt_.UserCode, epmProductId, productId) != 0)
+                if (magiComUtils.AddDeviceToBelviLixProject(shunt_.QpdFileName, "hShuntStationType", shunt_.UserCode, productId, productId) != 0)
                 {
                     throw new Exception();
                 }

@@ -121,12 +121,12 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
 
                 if (airDevice is ClimateBeam)
                 {
-                    var instance = ((ClimateBeamInstance)productInstance);
+                    var instance = (ClimateBeamInstance)productInstance;
                     airDeviceObject = magiCom.CreateClimateBeam(airDevice.Class, instance.UserCode, instance.FamilyId, instance.VariantId, instance.SystemId, instance.Position,
                         new Vector3D(instance.Direction.X, instance.Direction.Y, instance.Direction.Z), new Vector3D(instance.Normal.X, instance.Normal.Y, instance.Normal.Z),
-                        instance.AirFlow, instance.CoolingSystem != null ? instance.CoolingSystem.ID : "-1", instance.CoolingPower, instance.HeatingSystem != null ? instance.HeatingSystem?.ID : "-1", instance.HeatingPower);
+                        instance.AirFlow, instance.CoolingSystem != null ? instance.CoolingSystem.ID : "-1", instance.CoolingPower, instance.HeatingSystem != null ? instance.HeatingSystem.ID : "-1", instance.HeatingPower);
 
-                    airDeviceAsXml = XmlSerializeUtils.SerializeObject((ClimateBeam)airDevice);
+                    airDeviceAsXml = XmlSerializeUtils.SerializeObject(airDevice);
                 }
                 else if (airDevice is FlowDamper || airDevice is FireDamper)
                 {
@@ -137,12 +137,12 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                     var damperInstance = (AirDeviceInstance)productInstance;
                     if (airDevice is FlowDamper)
                     {
-                        airDeviceAsXml = XmlSerializeUtils.SerializeObject((FlowDamper)airDevice);
+                        airDeviceAsXml = XmlSerializeUtils.SerializeObject(airDevice);
                         ed.Command("FLOWDAMPERX", airDevice.ID, damperInstance.UserCode);
                     }
                     else
                     {
-                        airDeviceAsXml = XmlSerializeUtils.SerializeObject((FireDamper)airDevice);
+                        airDeviceAsXml = XmlSerializeUtils.SerializeObject(airDevice);
                         ed.Command("FIREDAMPERX", airDevice.ID, damperInstance.UserCode);
                     }
                     airDeviceObject = vs.GetHandleOfInsertedProduct(lastEntId, airDevice, damperInstance.UserCode);
@@ -154,7 +154,7 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                     airDeviceObject = magiCom.CreateAirTerminalDevice(airDevice.Class, productInstance.UserCode, instance.FamilyId, instance.VariantId,
                         MagiDefines.GetTypeDefineByQPDClassName(airDevice.Class), productInstance.SystemId, instance.Position,
                         new Vector3D(instance.Direction.X, instance.Direction.Y, instance.Direction.Z), new Vector3D(instance.Normal.X, instance.Normal.Y, instance.Normal.Z),
-                        ((AirDeviceInstance)productInstance).AirFlow, 0, 0);
+                        instance.AirFlow, 0, 0);
 
                     airDeviceAsXml = XmlSerializeUtils.SerializeObject(airDevice);
                 }
@@ -207,11 +207,11 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                     // attribute. Equal temperatures write nothing.
                     if(system?.SystemTypeID == MagiDefines.EWA_SystemType.H_AND_C)
                     {
-                        if (system?.Temp1 > system?.Temp2)
+                        if (system.Temp1 > system.Temp2)
                         {
                             magiCom.SetPartAttribute<double>(part, "/part/p_heating/w", ((ClimateBeamInstance)newInst).HeatingPower);
                         }
-                        else if (system?.Temp1 < system?.Temp2)
+                        else if (system.Temp1 < system.Temp2)
                         {
                             magiCom.SetPartAttribute<double>(part, "/part/p_heating/w", ((ClimateBeamInstance)newInst).CoolingPower);
                         }
@@ -498,7 +498,7 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                         climateBeamInstance.CoolingPower = magiCom.GetPartAttribute<double>(handle, "/internal/part/cooling/p/w");
                         climateBeamInstance.HeatingPower = magiCom.GetPartAttribute<double>(handle, "/internal/part/heating/p/w");
                     }
-                    catch(Exception ex) { }
+                    catch (Exception) { }
                     
 
                     var parts = magiCom.GetPackagePartList(climateBeamInstance.Id);
@@ -516,11 +516,11 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                                 // The same temperature rule as in UpdateDevice applies: Temp1
                                 // above Temp2 marks the heating system and Temp1 below Temp2 marks
                                 // the cooling system.
-                                if (system?.Temp1 > system?.Temp2)
+                                if (system.Temp1 > system.Temp2)
                                 {
                                     climateBeamInstance.HeatingSystem = system;
                                 }
-                                else if (system?.Temp1 < system?.Temp2)
+                                else if (system.Temp1 < system.Temp2)
                                 {
                                     climateBeamInstance.CoolingSystem = system;
                                 }
@@ -544,7 +544,7 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                     instance.AirFlow = magiCom.GetPartAttribute<double>(handle, "/part/qv_sizingflow/ls");
                     instance.PressureDrop = magiCom.GetPartAttribute<double>(handle, "/part/dptot_sizingflow/pa");
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
