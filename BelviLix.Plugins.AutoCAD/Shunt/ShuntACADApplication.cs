@@ -242,7 +242,7 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
       private const int IntVersion = 20151100;
 
       /// <summary>
-      /// Gets and sets version value.
+      /// Gets the version value.
       /// </summary>
       public int Version
       {
@@ -250,7 +250,6 @@ namespace BelviLix.Plugins.AutoCAD.Shunt
         {
           return IntVersion;
         }
-        private set { }
       }
 
       /// <summary>
